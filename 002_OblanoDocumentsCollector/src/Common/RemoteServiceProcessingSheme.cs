@@ -1,0 +1,11 @@
+namespace Oblano.Documents.Collector.Common
+{
+    /// <summary>
+    /// Choice between synchronous and asynchronous processing of the remote service.
+    /// </summary>
+    internal enum RemoteServiceProcessingSheme
+    {
+        Sync, 
+        Async
+    }
+}
