@@ -5,7 +5,6 @@ using System.Windows.Media.Media3D;
 using Oblano.Collector.Client.Common.Remote;
 using Oblano.Collector.Client.Views;
 using Oblano.Collector.Client.Views.Holders;
-using Oblano.Shared.Contracts.Business;
 using Oblano.Shared.Contracts.Data.Resto;
 using Oblano.Shared.Contracts.Data.Service;
 using Oblano.Shared.Contracts.Services;

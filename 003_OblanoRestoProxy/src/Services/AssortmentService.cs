@@ -143,7 +143,7 @@ namespace Oblano.Resto.Proxy.Services
 
             if (product.Type == ProductType.GOODS)
             {
-                return FrontProductEntityType.Goods;
+                return FrontProductEntityType.Good;
             }
 
             if (product.Type == ProductType.MODIFIER)
@@ -156,7 +156,7 @@ namespace Oblano.Resto.Proxy.Services
                 return FrontProductEntityType.Service;
             }
 
-            return FrontProductEntityType.Goods;
+            return FrontProductEntityType.Good;
         }
 
         /// <summary>

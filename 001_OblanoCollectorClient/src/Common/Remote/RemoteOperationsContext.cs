@@ -1,7 +1,6 @@
 using System.Runtime.Remoting.Channels;
 using System.Security.RightsManagement;
 using System.ServiceModel;
-using Oblano.Shared.Contracts.Book;
 using Oblano.Shared.Contracts.Resto;
 using Oblano.Shared.Contracts.Services;
 using JetBrains.Annotations;

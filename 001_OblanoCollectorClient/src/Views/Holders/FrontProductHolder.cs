@@ -57,7 +57,7 @@ namespace Oblano.Collector.Client.Views.Holders
         {
             switch (type)
             {
-                case FrontProductEntityType.Product:
+                case FrontProductEntityType.Good:
                     return "Товар";
                 case FrontProductEntityType.Dish:
                     return "Блюдо";

@@ -1,5 +1,4 @@
 using Oblano.Shared.Data.Common.Configs;
-using Oblano.Shared.Data.Identity;
 using System;
 using System.Runtime.Serialization;
 

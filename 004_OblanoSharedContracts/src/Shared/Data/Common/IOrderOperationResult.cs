@@ -1,0 +1,4 @@
+namespace Oblano.Shared.Data.Common {
+	public interface IOrderOperationResult {
+	}
+}

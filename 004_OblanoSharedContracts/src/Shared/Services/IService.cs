@@ -1,0 +1,7 @@
+namespace Oblano.Shared.Services {
+	/// <summary>
+	/// A service of the collector, kept once in its services registry.
+	/// </summary>
+	public interface IService {
+	}
+}
