@@ -2,6 +2,7 @@ namespace Oblano.Resto.Proxy
 {
     using System;
     using System.IO;
+    using System.Runtime.CompilerServices;
     using System.Windows;
 
     using global::Resto.CashServer.Plugins;
@@ -65,13 +66,27 @@ namespace Oblano.Resto.Proxy
             }
             catch (Exception exception)
             {
-                // A message box is shown only once the main window exists and is initialized.
-                // Otherwise the exception is swallowed without a trace, because logging may be the
-                // step that failed.
-                if (MainWindow?.IsInitialized ?? false)
+                try
                 {
-                    MessageBox.Show(exception.Message, "RESTO Operations error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    ShowError(exception);
                 }
+                catch (Exception)
+                {
+                    // Where there are no windows the exception is swallowed too.
+                }
+            }
+        }
+
+        /// <summary>
+        /// A message box is shown only once the main window exists and is initialized. Otherwise
+        /// the exception is swallowed without a trace, because logging may be the step that failed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShowError(Exception exception)
+        {
+            if (MainWindow?.IsInitialized ?? false)
+            {
+                MessageBox.Show(exception.Message, "RESTO Operations error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Text;
 using Oblano.Resto.Proxy.Services;
+using Oblano.Shared.Contracts.Remote;
 using Oblano.Shared.Contracts.Resto;
 using NLog;
 
@@ -18,7 +19,7 @@ namespace Oblano.Resto.Proxy.Remote
 
          internal static void StartTransientService(Type instanceType, Type contract, bool mex = false)
         {
-            var baseAddress = CreateDefaultEndpoint();
+            var baseAddress = CreateDefaultEndpoint(contract);
             
             if (instanceType == null)
                 throw new ArgumentNullException(nameof(instanceType));
@@ -41,7 +42,7 @@ namespace Oblano.Resto.Proxy.Remote
 
         internal static void StartSingletonService(object instance, Type contract, bool mex = false)
         {
-            var baseAddress = CreateDefaultEndpoint();
+            var baseAddress = CreateDefaultEndpoint(contract);
             
             if (instance == null)
                 throw new ArgumentNullException(nameof(instance));
@@ -61,10 +62,9 @@ namespace Oblano.Resto.Proxy.Remote
             Console.WriteLine("Service " + instance.GetType().Name + " successfully started on points: \r\n " + baseHost.Description.Endpoints.Aggregate(new StringBuilder(), (x,y) => x.AppendLine(y.ListenUri.ToString()), x => x.ToString()));
         }
 
-        private static Uri CreateDefaultEndpoint()
+        private static Uri CreateDefaultEndpoint(Type contract)
         {
-            var uriBuilder = new UriBuilder(Target);            
-            return uriBuilder.Uri;
+            return MonoWcf.Address(Target, contract);
         }
 
         private static void OnServiceHostFaulted(object sender, EventArgs e)
@@ -73,7 +73,7 @@ namespace Oblano.Resto.Proxy.Remote
 
         private static void CreateServiceBindings(ServiceHostBase baseHost, Type contract)
         {
-            var endpoint = baseHost.AddServiceEndpoint(contract.FullName, RemoteServiceFactory.binding, contract.Name);
+            var endpoint = MonoWcf.Apply(baseHost.AddServiceEndpoint(contract.FullName, RemoteServiceFactory.binding, contract.Name));
             CreateServiceEndpoints(baseHost, endpoint);
         }
 
@@ -88,7 +88,7 @@ namespace Oblano.Resto.Proxy.Remote
         private static void CreateServiceEndpoints(ServiceHostBase baseHost, ServiceEndpoint endpoint)
         {
             ServiceMetadataBehavior serviceMetadataBehavior = baseHost.Description.Behaviors.Find<ServiceMetadataBehavior>();
-            if (serviceMetadataBehavior == null)
+            if (serviceMetadataBehavior == null && !MonoWcf.IsMono)
             {
                 baseHost.Description.Behaviors.Add(serviceMetadataBehavior = new ServiceMetadataBehavior());                
                 baseHost.AddServiceEndpoint(@"IMetadataExchange", MetadataExchangeBindings.CreateMexTcpBinding(), endpoint.Address + @"/mex");

@@ -54,7 +54,9 @@ namespace Oblano.Resto.Proxy.Services
         /// <returns>Товар</returns>
         public Task<FrontProductEntity> GetFrontProduct(Guid id)
         {
-            return null;
+            var product = ServiceFactory.Instance.ServerEntities.TryGet<IProduct>(id);
+
+            return Task.FromResult(product == null ? null : ToProduct(product));
         }
 
         /// <summary>

@@ -266,7 +266,7 @@ namespace Oblano.Resto.Proxy.Services
                         e,
                         total = e.e.e.price * e.e.quantity - e.discount
                     })
-                    .Select(e => new ReturnProduct(e.e.e.e.dish, e.e.e.price, e.e.quantity, 0, e.total)).ToList();
+                    .Select(e => new ReturnProduct(e.e.e.e.e.dish, e.e.e.e.price, e.e.e.quantity, 0, e.total)).ToList();
 
                 // Without an explicit removal payment, the first configurable payment type that
                 // prints a cash receipt is used; it may be null.
