@@ -55,7 +55,7 @@ namespace Oblano.Documents.Collector.Services {
             File.WriteAllText(path, content);
         }
 
-        private FrontOrder CreateSell(Data.Documents.Sell order) {
+        internal FrontOrder CreateSell(Data.Documents.Document order) {
             var front = CreateOrder(order);
 
             // The configuration values are read with .Value, so a device whose configuration lacks
@@ -78,7 +78,7 @@ namespace Oblano.Documents.Collector.Services {
         /// <summary>
         /// Mixed cash and card payments still return true.
         /// </summary>
-        internal bool IsOrderCashLess(Data.Documents.Sell order) {
+        internal bool IsOrderCashLess(Data.Documents.Document order) {
             return order.Content.OfType<Data.Transactions.PaymentTransaction>().Any(x => x.PaymentType == Data.PaymentType.CARD);
         }
 
@@ -86,7 +86,7 @@ namespace Oblano.Documents.Collector.Services {
         /// Discount is the position's Sum minus its Result, for example 500 - 450 gives 50. A
         /// position without PositionId aborts the export.
         /// </summary>
-        internal IEnumerable<FrontOrderPosition> GetPositions(Data.Documents.Sell order) {
+        internal IEnumerable<FrontOrderPosition> GetPositions(Data.Documents.Document order) {
             return order.Content.OfType<Data.Transactions.RegisterPosition>().Select(x => new FrontOrderPosition {
                 Product = x.PositionId ?? throw new ArgumentNullException("Product"),
                 Quantity = x.Quantity,
@@ -94,7 +94,7 @@ namespace Oblano.Documents.Collector.Services {
             }).ToList();
         }
 
-        private FrontOrder CreateOrder(Data.Documents.Sell order) {
+        private FrontOrder CreateOrder(Data.Documents.Document order) {
             return new FrontOrder {
                 EvotorId = order.Id,
                 Created = order.Opened,

@@ -1,0 +1,9 @@
+namespace Oblano.Documents.Collector.Data
+{
+    public enum PaymentType
+    {
+        CASH,
+        CARD,
+        OTHER
+    }
+}
