@@ -1,5 +1,4 @@
 using System.Configuration;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Data.SQLite;
@@ -32,11 +31,17 @@ namespace Oblano.Documents.Collector.Common.Data.Contexts
                     if ((long)count.ExecuteScalar() > 0)
                         return;
                 }
-                using (var create = connection.CreateCommand())
+                using (var transaction = connection.BeginTransaction())
                 {
-                    create.CommandText = File.ReadAllText(schemaPath);
-                    create.ExecuteNonQuery();
+                    foreach (var statement in File.ReadAllText(schemaPath).Split(';').Where(x => !string.IsNullOrWhiteSpace(x)))
+                    {
+                        using (var create = new SQLiteCommand(statement, connection, transaction))
+                            create.ExecuteNonQuery();
+                    }
+                    transaction.Commit();
                 }
+                connection.Close();
+                SQLiteConnection.ClearAllPools();
             }
         }
     }
