@@ -1,19 +1,22 @@
 using Oblano.Shared.Contracts.Resto;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.Threading.Tasks;
+using System.Xml;
 
 namespace Oblano.Shared.Contracts.Remote {
 	/// <summary>
 	/// What Mono's WCF needs and .NET does without; each call does nothing off Mono. Mono reads a Task-returning
 	/// operation as one whose wire type is the Task itself: Apply makes the wire type T, waits for the Task on the
 	/// service side and wraps the reply in a Task on the client side, and adds the contract's known types to each
-	/// operation. Mono opens one TCP listener per service host, so each front contract gets a port of its own.
+	/// operation's serializers. Mono opens one TCP listener per service host, so each front contract gets a port of its own.
 	/// </summary>
 	public static class MonoWcf {
 		public static bool IsMono { get; } = Type.GetType("Mono.Runtime") != null;
@@ -38,8 +41,11 @@ namespace Oblano.Shared.Contracts.Remote {
 				return endpoint;
 			var knownTypes = endpoint.Contract.ContractType.GetCustomAttributes<ServiceKnownTypeAttribute>().Select(x => x.Type).ToList();
 			foreach (var operation in endpoint.Contract.Operations) {
-				foreach (var type in knownTypes.Where(x => !operation.KnownTypes.Contains(x)))
-					operation.KnownTypes.Add(type);
+				var serializer = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
+				if (knownTypes.Count > 0 && !(serializer is KnownTypesSerializerBehavior)) {
+					operation.Behaviors.Remove(serializer);
+					operation.Behaviors.Add(new KnownTypesSerializerBehavior(operation, knownTypes));
+				}
 				var method = operation.SyncMethod;
 				if (method == null || !typeof(Task).IsAssignableFrom(method.ReturnType))
 					continue;
@@ -50,6 +56,23 @@ namespace Oblano.Shared.Contracts.Remote {
 					operation.Behaviors.Add(new TaskOperationBehavior(resultType, operation.IsOneWay));
 			}
 			return endpoint;
+		}
+
+		/// <summary>
+		/// Mono's formatter hands a synchronous operation's serializers no known types: this adds the contract's.
+		/// </summary>
+		private class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior {
+			private readonly IList<Type> knownTypes;
+
+			public KnownTypesSerializerBehavior(OperationDescription operation, IList<Type> knownTypes) : base(operation) {
+				this.knownTypes = knownTypes;
+			}
+
+			public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> types) =>
+				base.CreateSerializer(type, name, ns, (types ?? new Type[0]).Union(knownTypes).ToList());
+
+			public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> types) =>
+				base.CreateSerializer(type, name, ns, (types ?? new Type[0]).Union(knownTypes).ToList());
 		}
 
 		private class TaskOperationBehavior : IOperationBehavior {

@@ -103,7 +103,7 @@ namespace Oblano.Documents.Collector.Common.Data
             // Snapshot is taken before SaveChanges because saving resets entry states to Unchanged
             // (Added/Modified) or Detached (Deleted); afterwards Added would no longer show as
             // Inserting.
-            var tracked = this.CreateTracked(Context.ChangeTracker.Entries<T>());
+            var tracked = this.CreateTracked(Context.ChangeTracker.Entries<T>()).ToList();
 
             try
             {
