@@ -10,7 +10,7 @@ namespace Oblano.Documents.Collector.Web
     /// The cloud API's v1 routes that the collector calls; the subscription token goes in the X-Authorization header.
     /// </summary>
     [BasePath("api/v1/inventories")]
-    internal interface IEvotor
+    public interface IEvotor
     {
         [Header("X-Authorization")]
         Guid ApiKey { get; set; }
@@ -34,21 +34,21 @@ namespace Oblano.Documents.Collector.Web
         Task<List<EvotorDocument>> GetDocuments([Path] Guid store, [Query("since")] long since, [Query("until")] long until);
     }
 
-    internal class EvotorStore
+    public class EvotorStore
     {
         [JsonProperty("uuid")] public Guid Id { get; set; }
         [JsonProperty("name")] public string Name { get; set; }
         [JsonProperty("address")] public string Address { get; set; }
     }
 
-    internal class EvotorDevice
+    public class EvotorDevice
     {
         [JsonProperty("uuid")] public Guid Id { get; set; }
         [JsonProperty("name")] public string Name { get; set; }
         [JsonProperty("store_id")] public Guid StoreId { get; set; }
     }
 
-    internal class EvotorProduct
+    public class EvotorProduct
     {
         [JsonProperty("uuid")] public Guid Id { get; set; }
         [JsonProperty("group")] public bool Group { get; set; }
@@ -62,7 +62,7 @@ namespace Oblano.Documents.Collector.Web
         [JsonProperty("barcodes")] public IEnumerable<string> Barcodes { get; set; }
     }
 
-    internal class EvotorDocument
+    public class EvotorDocument
     {
         [JsonProperty("uuid")] public Guid Id { get; set; }
         [JsonProperty("type")] public string Type { get; set; }
@@ -74,7 +74,7 @@ namespace Oblano.Documents.Collector.Web
         [JsonProperty("payments")] public List<EvotorPayment> Payments { get; set; } = new List<EvotorPayment>();
     }
 
-    internal class EvotorPosition
+    public class EvotorPosition
     {
         [JsonProperty("product_id")] public Guid? ProductId { get; set; }
         [JsonProperty("name")] public string Name { get; set; }
@@ -84,7 +84,7 @@ namespace Oblano.Documents.Collector.Web
         [JsonProperty("result_sum")] public float ResultSum { get; set; }
     }
 
-    internal class EvotorPayment
+    public class EvotorPayment
     {
         [JsonProperty("type")] public string Type { get; set; }
         [JsonProperty("sum")] public float Sum { get; set; }
