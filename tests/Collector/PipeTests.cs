@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using System.Threading;
 using Oblano.Documents.Collector;
 using Oblano.Shared.Contracts.Data.Common;
 using Oblano.Shared.Contracts.Remote;
@@ -25,6 +26,7 @@ namespace Oblano.Tests.Collector
 
                 var set = config.SetDeviceConfig(device, new ServiceDeviceConfig { GuestName = "Pipe" });
                 Assert.True(set.Wait(10000));
+                Thread.Sleep(200); // Mono's pipes may reset a call made right after another
                 var read = config.GetDeviceConfig(device);
                 Assert.True(read.Wait(10000));
 

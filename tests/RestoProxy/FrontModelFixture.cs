@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Oblano.Resto.Proxy;
 using Oblano.Resto.Proxy.Services;
 using Oblano.Shared.Contracts.Data.Resto;
 using Resto.CashServer.Services;
@@ -22,6 +23,13 @@ namespace Oblano.Tests.RestoProxy
         internal static readonly Guid Hall = new Guid("90000000-0000-0000-0000-000000000001");
 
         internal static readonly string SampleModel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-front.json");
+
+        /// <summary>The plug-in's four services, started once for the whole run.</summary>
+        internal static readonly Lazy<bool> Started = new Lazy<bool>(() =>
+        {
+            new PluginLoader().AfterModelsCreated(null);
+            return true;
+        });
 
         protected FrontModelTest()
         {

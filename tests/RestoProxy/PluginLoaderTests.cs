@@ -15,12 +15,6 @@ namespace Oblano.Tests.RestoProxy
     public class PluginLoaderTests : FrontModelTest
     {
         private const string Target = "net.tcp://localhost:3363/oblano.resto.remote";
-        private static readonly Lazy<bool> Started = new Lazy<bool>(() =>
-        {
-            new PluginLoader().AfterModelsCreated(null);
-            return true;
-        });
-
         private static EndpointAddress Address<T>() => new EndpointAddress(MonoWcf.Address(Target, typeof(T)) + "/" + typeof(T).Name);
 
         [Fact]
