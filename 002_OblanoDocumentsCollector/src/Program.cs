@@ -4,6 +4,7 @@ using System.ServiceModel;
 using System.Threading;
 using Oblano.Documents.Collector.Common.Data.Contexts;
 using Oblano.Documents.Collector.Remote;
+using Oblano.Documents.Collector.Services;
 using Oblano.Shared.Contracts.Remote;
 using NLog;
 using NLog.Config;
@@ -27,6 +28,7 @@ namespace Oblano.Documents.Collector
             var host = CreateHost(Properties.Application.Default.ServiceBase);
             host.Open();
             LogManager.GetCurrentClassLogger().Info("Collector serves on {0}", Properties.Application.Default.ServiceBase);
+            ServiceContext.Services.Get<ScheduleService>().Start();
             Thread.Sleep(Timeout.Infinite);
         }
 

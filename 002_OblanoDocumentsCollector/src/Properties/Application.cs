@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 
 namespace Oblano.Documents.Collector.Properties
@@ -36,5 +37,26 @@ namespace Oblano.Documents.Collector.Properties
         [ApplicationScopedSetting]
         [DefaultSettingValue("net.pipe://localhost/oblano.service.remote")]
         public string ServiceBase => (string)this[nameof(ServiceBase)];
+
+        /// <summary>
+        /// How often the collector looks whether the cafe session is due to open or close.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("00:01:00")]
+        public TimeSpan ScheduleInterval => (TimeSpan)this[nameof(ScheduleInterval)];
+
+        /// <summary>
+        /// How often the receipts exchange runs by itself.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("00:05:00")]
+        public TimeSpan ExchangeInterval => (TimeSpan)this[nameof(ExchangeInterval)];
+
+        /// <summary>
+        /// How far back the exchange that runs by itself looks for receipts.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("1.00:00:00")]
+        public TimeSpan ExchangePeriod => (TimeSpan)this[nameof(ExchangePeriod)];
     }
 }

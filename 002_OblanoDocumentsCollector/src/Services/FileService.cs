@@ -43,12 +43,22 @@ namespace Oblano.Documents.Collector.Services {
                 // Each file is fully overwritten, so rerunning the export replaces earlier output
                 // for the same day.
                 foreach (var key in ordersBy.Keys) {
-                    Write(ordersBy[key], baseDir + "\\" + key.ToString("yyyy-MM-dd") + ".json");
+                    Write(ordersBy[key], Path.Combine(baseDir, key.ToString("yyyy-MM-dd") + ".json"));
                 }
             }
         }
 
-        internal void Import(string path) { }
+        /// <summary>
+        /// Reads back the files that Export writes to the folder and has the front create each order.
+        /// </summary>
+        internal void Import(string path) {
+            var orders = ServiceContext.Remote.Orders;
+            foreach (var file in Directory.GetFiles(path, "*.json")) {
+                foreach (var order in JsonConvert.DeserializeObject<List<FrontOrder>>(File.ReadAllText(file))) {
+                    orders.CreateAsync(order);
+                }
+            }
+        }
 
         private void Write(IEnumerable<FrontOrder> orders, string path) {
             var content = JsonConvert.SerializeObject(orders);

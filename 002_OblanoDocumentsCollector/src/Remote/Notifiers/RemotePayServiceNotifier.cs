@@ -91,6 +91,7 @@ namespace Oblano.Documents.Collector.Remote.Notifiers
                          $"{result.IsSuccessfully}" +
                          $"and messages: {result.Messages.Aggregate(new StringBuilder("Order not processed:"), (builder, s) => builder.AppendLine(s))} ");
 
+                    order.RetryCount++;
                     if (result.IsSuccessfully)
                     {
                         order.Status = OrderStatus.Paid;
@@ -140,6 +141,7 @@ namespace Oblano.Documents.Collector.Remote.Notifiers
                                  $"{result.IsSuccessfully}" +
                                  $"and messages: {result.Messages.Aggregate(new StringBuilder("Order not processed:"), (builder, s) => builder.AppendLine(s))} ");
 
+                    order.RetryCount++;
                     if (result.IsSuccessfully && result.ForeignOrder.HasValue)
                     {
                         order.ForeignOrderIdenty = result.ForeignOrder;
