@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Media3D;
+using Oblano.Collector.Client.Common;
+using Oblano.Collector.Client.Common.Controllers;
 using Oblano.Collector.Client.Common.Remote;
 using Oblano.Collector.Client.Views;
 using Oblano.Collector.Client.Views.Holders;
@@ -33,5 +35,21 @@ namespace Oblano.Collector.Client.Common
         public ObservableCollection<KeyValuePair<Guid, string>> Discounts { get; } = new ObservableCollection<KeyValuePair<Guid, string>>();
         public ObservableCollection<FrontGroupEntity> Groups { get; } = new ObservableCollection<FrontGroupEntity>();
         public ObservableCollection<FrontSection> Sections { get; } = new ObservableCollection<FrontSection>();
+    }
+}
+
+namespace Oblano.Collector.Client
+{
+    /// <summary>
+    /// What the windows share: the channels to the collector, its entities and the controllers.
+    /// </summary>
+    internal static class ClientContext
+    {
+        public static RemoteOperationsContext Remote { get; } = new RemoteOperationsContext();
+        public static ServiceEntities ServiceEntities { get; } = new ServiceEntities();
+        public static EntityConfigController ConfigController { get; } = new EntityConfigController();
+        public static SubscriptionController Subscriptions { get; } = new SubscriptionController();
+        public static EntityAssortmentController AssortmentController { get; } = new EntityAssortmentController();
+        public static ExportController ExportController { get; } = new ExportController();
     }
 }

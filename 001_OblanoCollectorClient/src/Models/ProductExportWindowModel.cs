@@ -21,9 +21,14 @@ namespace Oblano.Collector.Client.Models
     /// <summary>
     /// Status text shown on the splash screen during start-up.
     /// </summary>
-    class SplashScreenModel: Views.ViewModelBase
+    class SplashScreenModel: Views.ViewModelBase, Common.IStateNotifier
     {
         private string _statusHolder;
+
+        public void UpdateStatus(string status)
+        {
+            Status = status;
+        }
 
         public string Status
         {

@@ -74,6 +74,7 @@ namespace Oblano.Collector.Client.Common.Controllers
         private void OnProductReceived(FrontProductEntity item) {
             if (Dispatcher != null) {
                 Dispatcher.Invoke(() => {
+                    ProductSource.Add(CreateHolder(item, SelectedGroup));
                 });
             }
         }
