@@ -41,7 +41,7 @@ namespace Oblano.Documents.Collector.Services
 
         public Task UpdateSubscription(Guid id, Guid? token, bool? enabled, string name)
         {
-            return Change(id, x =>
+            return Change<Subscription>(id, x =>
             {
                 x.Token = token ?? x.Token;
                 x.Enabled = enabled ?? x.Enabled;
@@ -51,25 +51,19 @@ namespace Oblano.Documents.Collector.Services
 
         public Task SetSubscriptionExportable(Guid id, bool exportable)
         {
-            return Change(id, x => x.Enabled = exportable);
+            return Change<Subscription>(id, x => x.Enabled = exportable);
         }
 
         public Task SetDeviceExportable(Guid id, bool exportable)
         {
-            using (var provider = new RepositoryProvider())
-            {
-                var repository = provider.GetRepository<Device>();
-                repository.Get(id).Exportable = exportable;
-                repository.Commit();
-            }
-            return Task.CompletedTask;
+            return Change<Device>(id, x => x.Exportable = exportable);
         }
 
-        private static Task Change(Guid id, Action<Subscription> change)
+        private static Task Change<T>(Guid id, Action<T> change) where T : Entity
         {
             using (var provider = new RepositoryProvider())
             {
-                var repository = provider.GetRepository<Subscription>();
+                var repository = provider.GetRepository<T>();
                 change(repository.Get(id));
                 repository.Commit();
             }

@@ -69,10 +69,12 @@ namespace Oblano.Shared.Contracts.Remote {
 			}
 
 			public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> types) =>
-				base.CreateSerializer(type, name, ns, (types ?? new Type[0]).Union(knownTypes).ToList());
+				base.CreateSerializer(type, name, ns, With(types));
 
 			public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> types) =>
-				base.CreateSerializer(type, name, ns, (types ?? new Type[0]).Union(knownTypes).ToList());
+				base.CreateSerializer(type, name, ns, With(types));
+
+			private IList<Type> With(IList<Type> types) => (types ?? new Type[0]).Union(knownTypes).ToList();
 		}
 
 		private class TaskOperationBehavior : IOperationBehavior {
