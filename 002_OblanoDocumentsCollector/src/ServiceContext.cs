@@ -29,56 +29,40 @@ namespace Oblano.Documents.Collector
     }
 
     /// <summary>
-    /// Channels to the plug-in's four services; a channel that faulted (the front restarted) is made anew on
-    /// the next call.
+    /// One channel to each of the plug-in's four services, shared by all callers; a channel that is no longer
+    /// open (a call on it failed when the front went away) is made anew on the next call.
     /// </summary>
     internal class FrontContext
     {
         private readonly string target = Properties.Application.Default.FrontServiceBase;
-        private ChannelFactory<IFrontCommonService> common;
-        private ChannelFactory<IFrontSessionService> sessions;
-        private ChannelFactory<IFrontAssortmentService> catalog;
+        private IFrontCommonService common;
+        private IFrontSessionService sessions;
+        private IFrontAssortmentService catalog;
         private IFrontOrderProcessingService orders;
 
-        public IFrontCommonService Common => CreateChannel(ref common);
-        public IFrontSessionService Sessions => CreateChannel(ref sessions);
-        public IFrontAssortmentService Catalog => CreateChannel(ref catalog);
+        public IFrontCommonService Common => Channel(ref common, () => new ChannelFactory<IFrontCommonService>(CreateBinding(), Address<IFrontCommonService>()));
+        public IFrontSessionService Sessions => Channel(ref sessions, () => new ChannelFactory<IFrontSessionService>(CreateBinding(), Address<IFrontSessionService>()));
+        public IFrontAssortmentService Catalog => Channel(ref catalog, () => new ChannelFactory<IFrontAssortmentService>(CreateBinding(), Address<IFrontAssortmentService>()));
 
         /// <summary>
         /// The duplex order channel: the front's results come back to RemotePayServiceNotifier.
         /// </summary>
-        public IFrontOrderProcessingService Orders
-        {
-            get
-            {
-                lock (this)
-                {
-                    if (orders == null || ((ICommunicationObject)orders).State != CommunicationState.Opened)
-                    {
-                        (orders as ICommunicationObject)?.Abort();
-                        var factory = new DuplexChannelFactory<IFrontOrderProcessingService>(new InstanceContext(new RemotePayServiceNotifier()),
-                            CreateBinding(), Address<IFrontOrderProcessingService>());
-                        MonoWcf.Apply(factory.Endpoint);
-                        orders = factory.CreateChannel();
-                        ((ICommunicationObject)orders).Open();
-                    }
-                    return orders;
-                }
-            }
-        }
+        public IFrontOrderProcessingService Orders => Channel(ref orders, () => new DuplexChannelFactory<IFrontOrderProcessingService>(
+            new InstanceContext(new RemotePayServiceNotifier()), CreateBinding(), Address<IFrontOrderProcessingService>()));
 
-        private TChannel CreateChannel<TChannel>(ref ChannelFactory<TChannel> storage)
+        private TChannel Channel<TChannel>(ref TChannel storage, Func<ChannelFactory<TChannel>> createFactory) where TChannel : class
         {
             lock (this)
             {
-                if (storage == null || storage.State != CommunicationState.Opened)
+                if (storage == null || ((ICommunicationObject)storage).State != CommunicationState.Opened)
                 {
-                    storage?.Abort();
-                    storage = new ChannelFactory<TChannel>(CreateBinding(), Address<TChannel>());
-                    MonoWcf.Apply(storage.Endpoint);
-                    storage.Open();
+                    (storage as ICommunicationObject)?.Abort();
+                    var factory = createFactory();
+                    MonoWcf.Apply(factory.Endpoint);
+                    storage = MonoWcf.AbortOnFailure(factory.CreateChannel());
+                    ((ICommunicationObject)storage).Open();
                 }
-                return storage.CreateChannel();
+                return storage;
             }
         }
 

@@ -23,7 +23,10 @@ namespace Oblano.Tests.Collector
         [Fact]
         public void Lookups_come_from_the_front()
         {
-            Assert.Equal(new[] { "Anna Manager", "Boris Waiter" }, proxy.GetWaiters().Result.Select(x => x.Value));
+            for (var i = 0; i < 12; i++)
+            {
+                Assert.Equal(new[] { "Anna Manager", "Boris Waiter" }, proxy.GetWaiters().Result.Select(x => x.Value));
+            }
         }
 
         [Fact]

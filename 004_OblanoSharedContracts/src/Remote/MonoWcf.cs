@@ -3,6 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -56,6 +59,38 @@ namespace Oblano.Shared.Contracts.Remote {
 					operation.Behaviors.Add(new TaskOperationBehavior(resultType, operation.IsOneWay));
 			}
 			return endpoint;
+		}
+
+		/// <summary>
+		/// Mono leaves a session channel open after the other side dropped its connection, so that every later call
+		/// on it fails: on Mono the channel comes behind a proxy that aborts it when a call fails other than by a
+		/// fault, and a caller that checks its State makes it anew, as it does with a faulted channel on .NET.
+		/// </summary>
+		public static TChannel AbortOnFailure<TChannel>(TChannel channel) =>
+			IsMono ? (TChannel)new AbortingProxy(channel, typeof(TChannel)).GetTransparentProxy() : channel;
+
+		private class AbortingProxy : RealProxy, IRemotingTypeInfo {
+			private readonly object channel;
+
+			public AbortingProxy(object channel, Type type) : base(type) {
+				this.channel = channel;
+			}
+
+			public string TypeName { get; set; }
+
+			public bool CanCastTo(Type type, object proxy) => type.IsInstanceOfType(channel);
+
+			public override IMessage Invoke(IMessage message) {
+				var call = (IMethodCallMessage)message;
+				try {
+					return new ReturnMessage(call.MethodBase.Invoke(channel, call.Args), null, 0, call.LogicalCallContext, call);
+				}
+				catch (TargetInvocationException exception) {
+					if (!(exception.InnerException is FaultException))
+						((ICommunicationObject)channel).Abort();
+					return new ReturnMessage(exception.InnerException, call);
+				}
+			}
 		}
 
 		/// <summary>
