@@ -73,7 +73,7 @@ namespace Oblano.Documents.Collector
 
         private static NetTcpBinding CreateBinding()
         {
-            return new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            return new NetTcpBinding(SecurityMode.Transport) { MaxReceivedMessageSize = int.MaxValue };
         }
     }
 }

@@ -68,18 +68,19 @@ namespace Oblano.Resto.Proxy
             {
                 try
                 {
+                    LogManager.GetCurrentClassLogger().Error(exception, "Services are not started");
                     ShowError(exception);
                 }
                 catch (Exception)
                 {
-                    // Where there are no windows the exception is swallowed too.
+                    // Where there are no windows the exception is only logged.
                 }
             }
         }
 
         /// <summary>
         /// A message box is shown only once the main window exists and is initialized. Otherwise
-        /// the exception is swallowed without a trace, because logging may be the step that failed.
+        /// the exception is only in the log.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ShowError(Exception exception)

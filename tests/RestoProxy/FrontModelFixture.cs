@@ -21,6 +21,7 @@ namespace Oblano.Tests.RestoProxy
         internal static readonly Guid Discount = new Guid("60000000-0000-0000-0000-000000000001");
         internal static readonly Guid Removal = new Guid("70000000-0000-0000-0000-000000000001");
         internal static readonly Guid Hall = new Guid("90000000-0000-0000-0000-000000000001");
+        internal static readonly Guid Table2 = new Guid("91000000-0000-0000-0000-000000000002");
 
         internal static readonly string SampleModel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-front.json");
 

@@ -21,11 +21,11 @@ namespace Oblano.Tests.RestoProxy
         }
 
         [Fact]
-        public void Sections_keep_the_deleted_ones_with_their_tables()
+        public void Sections_leave_out_the_deleted_ones_and_their_deleted_tables()
         {
             var sections = new FrontEntitiesService().GetSections().Result.ToList();
 
-            Assert.Equal(new[] { "Hall", "Old terrace" }, sections.Select(x => x.Name));
+            Assert.Equal(new[] { "Hall" }, sections.Select(x => x.Name));
             Assert.Equal(new[] { 1, 2 }, sections[0].Tables.Select(x => x.Value));
         }
 
@@ -86,17 +86,20 @@ namespace Oblano.Tests.RestoProxy
         }
 
         [Fact]
-        public void Order_is_created_with_a_discount_of_list_sum_less_the_order_sum_and_unknown_products_skipped()
+        public void Order_is_created_on_its_table_with_a_discount_of_list_sum_less_the_order_sum_and_unknown_products_skipped()
         {
             OpenSession();
-
-            var result = new OrderService().Create(Order(450,
+            var stub = Order(450,
                 new FrontOrderPosition { Product = Borscht, Quantity = 2 },
-                new FrontOrderPosition { Product = Guid.NewGuid(), Quantity = 1 })).Result;
+                new FrontOrderPosition { Product = Guid.NewGuid(), Quantity = 1 });
+            stub.Table = Table2;
+
+            var result = new OrderService().Create(stub).Result;
 
             Assert.True(result.IsSuccessfully, string.Join(";", result.Messages));
             var order = ServiceFactory.Model.Orders.Single();
             Assert.Equal(result.ForeignOrder, order.Id);
+            Assert.Equal(Table2, order.Tables.Single().Id);
             Assert.Single(order.Items);
             Assert.Equal(50M, order.Discounts.Single().Sum);
             Assert.Equal(450M, order.Payments.Single().Sum);

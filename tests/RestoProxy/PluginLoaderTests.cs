@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
@@ -23,13 +24,13 @@ namespace Oblano.Tests.RestoProxy
             Assert.True(Started.Value);
             OpenSession();
 
-            var common = new ChannelFactory<IFrontCommonService>(new NetTcpBinding(SecurityMode.None), Address<IFrontCommonService>());
+            var common = new ChannelFactory<IFrontCommonService>(new NetTcpBinding(SecurityMode.Transport), Address<IFrontCommonService>());
             MonoWcf.Apply(common.Endpoint);
             var waiters = common.CreateChannel().GetWaiters().Result;
 
             var notifier = new Notifier();
             var orders = new DuplexChannelFactory<IFrontOrderProcessingService>(new InstanceContext(notifier),
-                new NetTcpBinding(SecurityMode.None), Address<IFrontOrderProcessingService>());
+                new NetTcpBinding(SecurityMode.Transport), Address<IFrontOrderProcessingService>());
             MonoWcf.Apply(orders.Endpoint);
             var order = Order(250, new FrontOrderPosition { Product = Borscht, Quantity = 1 });
             orders.CreateChannel().CreateAsync(order);
@@ -39,6 +40,23 @@ namespace Oblano.Tests.RestoProxy
             Assert.Equal(new[] { "Anna Manager", "Boris Waiter" }, waiters.Select(x => x.Value));
             Assert.True(created.IsSuccessfully, string.Join(";", created.Messages));
             Assert.Equal(order.EvotorId, created.Id);
+        }
+
+        [Fact]
+        public void A_start_whose_port_is_taken_logs_why_its_services_did_not_start()
+        {
+            Assert.True(Started.Value);
+            var log = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                "Oblano", "Exchange", "logs", "exchange.resto.log"));
+            var before = log.Exists ? log.Length : 0;
+
+            new PluginLoader().AfterModelsCreated(null);
+
+            using (var reader = new StreamReader(log.FullName))
+            {
+                reader.BaseStream.Seek(before, SeekOrigin.Begin);
+                Assert.Contains("Services are not started", reader.ReadToEnd());
+            }
         }
 
         [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Multiple)]

@@ -15,7 +15,7 @@ namespace Oblano.Resto.Proxy.Remote
     {
         private static readonly List<ServiceHost> hosts = new List<ServiceHost>();
         private static readonly string Target = "net.tcp://localhost:3363/oblano.resto.remote";
-        private static readonly NetTcpBinding binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = 1024 * 1024 * 1024 };
+        private static readonly NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport) { MaxReceivedMessageSize = 1024 * 1024 };
 
          internal static void StartTransientService(Type instanceType, Type contract, bool mex = false)
         {
@@ -79,7 +79,7 @@ namespace Oblano.Resto.Proxy.Remote
 
         private static void ConfigureServiceBehavior(ServiceBehaviorAttribute serviceBehavior)
         {
-            serviceBehavior.IncludeExceptionDetailInFaults = true;
+            serviceBehavior.IncludeExceptionDetailInFaults = false;
             serviceBehavior.InstanceContextMode = InstanceContextMode.Single;
             serviceBehavior.UseSynchronizationContext = false;
             serviceBehavior.ConcurrencyMode = ConcurrencyMode.Multiple;

@@ -17,7 +17,7 @@ namespace Oblano.Resto.Proxy.Services
     /// PerSession gives each client session its own instance. Exception details go back to the
     /// caller in faults.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = false)]
     internal class AssortmentService : IFrontAssortmentService
     {
         /// <summary>

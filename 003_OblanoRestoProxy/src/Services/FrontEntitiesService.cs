@@ -17,7 +17,7 @@ namespace Oblano.Resto.Proxy.Services
     /// PerSession, like the other services. Every list is computed at call time and wrapped in an
     /// already-completed task.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = false)]
     public class FrontEntitiesService : IFrontCommonService
     {
         public Task<IEnumerable<KeyValuePair<Guid, string>>> GetRestoDevices()
@@ -65,16 +65,15 @@ namespace Oblano.Resto.Proxy.Services
 
         public Task<IEnumerable<FrontSection>> GetSections()
         {
-            // GetAll is used here, not GetAllNotDeleted, so deleted sections and their tables are
-            // included too.
-            return Task.FromResult(ServiceFactory.Instance.ServerEntities.GetAll<IRestaurantSection>()
+            // Deleted sections and deleted tables are left out, as in the other lists.
+            return Task.FromResult(ServiceFactory.Instance.ServerEntities.GetAllNotDeleted<IRestaurantSection>()
                                                  .Select(x => new FrontSection
                                                                   {
                                                                       Id = x.Id,
 
                                                                       Name = x.Name,
 
-                                                                      Tables = x.Tables.Select(t => new KeyValuePair<Guid, int>(t.Id, t.Num))
+                                                                      Tables = x.Tables.Where(t => !t.Deleted).Select(t => new KeyValuePair<Guid, int>(t.Id, t.Num))
                                                                   }));
         }
     }

@@ -11,7 +11,7 @@ namespace Oblano.Resto.Proxy.Services
     /// <summary>
     /// Сервис обработки заказов iiko
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = false)]
     internal class OrderProcessingService : IFrontOrderProcessingService
     {
         /// <summary>
@@ -27,9 +27,8 @@ namespace Oblano.Resto.Proxy.Services
 
             if (notifier != null)
             {
-                // The false flag means no bill is printed, whatever withBill says. A null result
-                // becomes a failure result.
-                var result = (await new OrderService().Create(order, false))
+                // withBill is handed on to the order service. A null result becomes a failure result.
+                var result = (await new OrderService().Create(order, withBill))
                              ?? new FrontOrderProcessTaskResult
                                     {
                                         IsSuccessfully = false,

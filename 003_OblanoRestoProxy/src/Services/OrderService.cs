@@ -75,9 +75,7 @@ namespace Oblano.Resto.Proxy.Services
                 actions.Add($"Selected closing order type {orderType.Name}");
                 actions.Add($"Selected device  {device?.Name}");
 
-                // The order is opened on the default table, not on the resolved table, which is
-                // only checked and logged.
-                using (var newOrder = _orderService.GetNewOrder(user, new TablesList(_orderService.GetDefaultTable()), orderType))
+                using (var newOrder = _orderService.GetNewOrder(user, new TablesList(table), orderType))
                 {
                     var guest = _orderService.AddGuest(newOrder.Target, stub.GuestName);
 

@@ -25,7 +25,7 @@ using ILogger = NLog.ILogger;
 
 namespace Oblano.Resto.Proxy.Services
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = false)]
     internal class SessionsService : IFrontSessionService
     {
         private readonly IServiceFactory _serviceFactory = ServiceFactory.Instance;
@@ -73,7 +73,7 @@ namespace Oblano.Resto.Proxy.Services
         public async Task<Guid> GetDeviceSession(Guid deviceId)
         {
             ICashRegister device = _devicesService.CashRegisters.FirstOrDefault(x => x.Id == deviceId);
-            return await Task.FromResult(_cafeSessionService[device].Id);
+            return await Task.FromResult(_cafeSessionService[device]?.Id ?? Guid.Empty);
         }
 
         public async Task<bool> IsDeviceOpened(Guid deviceId)
@@ -170,7 +170,9 @@ namespace Oblano.Resto.Proxy.Services
                         _serviceFactory.CafeSessions.OpenCafeSession(device, user, user, LockedObjectsTokenExtensions.Empty);
                         result.ForeignSession = _cafeSessionService[device].Id;
                     }
-                }                
+                }
+                else
+                    result.ForeignSession = _cafeSessionService[device]?.Id;
             }
             catch (Exception ex)
             {
