@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity.Infrastructure;
 using System.Linq;
 using Oblano.Documents.Collector.Common.Data;
 using Oblano.Documents.Collector.Data;
@@ -51,7 +52,7 @@ namespace Oblano.Tests.Collector
         }
 
         [Fact]
-        public void A_commit_that_fails_still_tells_its_subscribers_and_keeps_nothing()
+        public void A_commit_or_an_update_that_fails_throws_tells_no_subscriber_and_keeps_nothing()
         {
             var id = Guid.NewGuid();
             var consumer = new Consumer();
@@ -62,10 +63,11 @@ namespace Oblano.Tests.Collector
                 first.Commit();
                 second.Subscribe(consumer);
                 second.Add(new EntityConfigOption { Id = id, Value = "second" });
-                second.Commit();
 
-                Assert.Equal(new[] { (EntityStatus.Inserting, id) }, consumer.Changes);
+                Assert.ThrowsAny<DbUpdateException>(() => second.Commit());
+                Assert.Empty(consumer.Changes);
                 Assert.Equal("first", new EntityRepository<EntityConfigOption>().Get(id).Value);
+                Assert.Throws<InvalidOperationException>(() => first.Update(new EntityConfigOption { Id = id, Value = "copy" }));
             }
         }
     }

@@ -132,12 +132,13 @@ namespace Oblano.Documents.Collector.Remote
 
         public async Task<IEnumerable<ServiceDevice>> GetDevices()
         {
-            return await new ApplicationDataFactory().Create().Devices.Select(x => new ServiceDevice
-            {
-                Id = x.Id,
-                Name = x.Name,
-                Active = x.Exportable
-            }).ToListAsync();
+            using (var db = new ApplicationDataFactory().Create())
+                return await db.Devices.Select(x => new ServiceDevice
+                {
+                    Id = x.Id,
+                    Name = x.Name,
+                    Active = x.Exportable
+                }).ToListAsync();
         }
 
         #endregion
@@ -166,8 +167,9 @@ namespace Oblano.Documents.Collector.Remote
 
         public async Task<IEnumerable<ServiceSubscription>> GetSubscriptions()
         {
-            return await new ApplicationDataFactory().Create().Subscriptions.Include(x => x.Devices).Include(x => x.Stores).ToListAsync().ContinueWith(x =>
-                   x.Result.Select(ToServiceSubscription));
+            using (var db = new ApplicationDataFactory().Create())
+                return await db.Subscriptions.Include(x => x.Devices).Include(x => x.Stores.Select(s => s.Devices)).ToListAsync().ContinueWith(x =>
+                       x.Result.Select(ToServiceSubscription));
         }
 
         private ServiceSubscription ToServiceSubscription(Data.Subscription subs)

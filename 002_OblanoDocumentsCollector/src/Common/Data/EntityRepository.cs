@@ -40,14 +40,14 @@ namespace Oblano.Documents.Collector.Common.Data
 
         public ICollection<T> Get()
         {
-            Log.Info($"Begin query to {nameof(T)}");
+            Log.Info($"Begin query to {typeof(T).Name}");
             var quieriedEntity = Set.ToList(); // forces the query
 
             return quieriedEntity;
         }
 
         /// <summary>
-        /// Errors are logged and swallowed; callers get no signal that the add failed.
+        /// Errors are logged and thrown on to the caller.
         /// </summary>
         public T Insert(T entity)
         {
@@ -61,7 +61,7 @@ namespace Oblano.Documents.Collector.Common.Data
             catch (Exception ex)
             {
                 Log.Error("Error while adding entity", ex);
-                return null;
+                throw;
             }
         }
 
@@ -72,14 +72,16 @@ namespace Oblano.Documents.Collector.Common.Data
 
         public void Remove(Guid id)
         {
-            // Get returns null for an unknown id, which is then passed straight to Remove.
-            this.Remove(this.Get(id));
+            // Get returns null for an unknown id, which removes nothing.
+            var entity = this.Get(id);
+            if (entity != null)
+                this.Remove(entity);
         }
 
 
         /// <summary>
         /// Marks every property modified so the next Commit writes the whole row; nothing is saved
-        /// until Commit.
+        /// until Commit. An entity that cannot be attached throws.
         /// </summary>
         public void Update(T entity)
         {
@@ -90,10 +92,12 @@ namespace Oblano.Documents.Collector.Common.Data
             catch (InvalidOperationException ex)
             {
                 Log.Error("Cannot attach entity.", ex);
+                throw;
             }
             catch (Exception ex)
             {
                 Log.Error("Error while update entity", ex);
+                throw;
             }
         }
 
@@ -124,23 +128,24 @@ namespace Oblano.Documents.Collector.Common.Data
                                         .Aggregate(new StringBuilder(), (sb, val) => sb.AppendFormat("{2} : {0} : {1}\r\n", val.Key, val.Value, val.Value?.GetType()))
                                     : null))
                             .AppendFormat("CurrentValues:\r\n{0}\r\n",
-                                y.CurrentValues.PropertyNames.ToList()
-                                    .Select(prop => new KeyValuePair<string, object>(prop, y.CurrentValues.GetValue<dynamic>(prop)))
-                                    .Aggregate(new StringBuilder(), (sb, val) => sb.AppendFormat("{2} : {0} : {1}\r\n", val.Key, val.Value, val.Value?.GetType())));
+                                (y.State != EntityState.Deleted
+                                    ? y.CurrentValues.PropertyNames.ToList()
+                                        .Select(prop => new KeyValuePair<string, object>(prop, y.CurrentValues.GetValue<dynamic>(prop)))
+                                        .Aggregate(new StringBuilder(), (sb, val) => sb.AppendFormat("{2} : {0} : {1}\r\n", val.Key, val.Value, val.Value?.GetType()))
+                                    : null));
                 });
                 Log.Error($"Error while commit changes \r\n {errorEntityBuilder}", commitException);
+                throw;
             }
             catch (Exception ex)
             {
                 Log.Error("Error while commit changes", ex);
+                throw;
             }
-            finally
-            {
-                // Runs even when saving fails, so listeners are notified of the attempted changes,
-                // not only of confirmed ones.
-                if (observers.Count > 0)
-                    tracked.ToList().ForEach(Notify);
-            }
+
+            // Listeners are notified only of the changes that were saved.
+            if (observers.Count > 0)
+                tracked.ToList().ForEach(Notify);
         }
 
         private IEnumerable<IEntityChange<T>> CreateTracked(IEnumerable<DbEntityEntry<T>> set)

@@ -87,6 +87,12 @@ namespace Oblano.Documents.Collector.Remote.Notifiers
 
                 try
                 {
+                    if (order == null)
+                    {
+                        _logger.Warn("Cannot process payback rsponse because order with id {0} not found", result.Id);
+                        return;
+                    }
+
                     _logger.Info($"Order {order.Number} has been processed pay with state is:" +
                          $"{result.IsSuccessfully}" +
                          $"and messages: {result.Messages.Aggregate(new StringBuilder("Order not processed:"), (builder, s) => builder.AppendLine(s))} ");
@@ -136,6 +142,12 @@ namespace Oblano.Documents.Collector.Remote.Notifiers
                 {
                     var order = await db.Documents
                                         .FirstOrDefaultAsync(x => x.Id == result.Id);
+
+                    if (order == null)
+                    {
+                        _logger.Warn("Cannot process pay rsponse because order with id {0} not found", result.Id);
+                        return;
+                    }
 
                     _logger.Info($"Order {order.Number} has been processed pay with state is:" +
                                  $"{result.IsSuccessfully}" +
