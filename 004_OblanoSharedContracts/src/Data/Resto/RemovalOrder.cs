@@ -3,9 +3,9 @@ using System.Runtime.Serialization;
 
 namespace Oblano.Shared.Contracts.Data.Resto {
 	/// <summary>
-	/// Base FrontOrder is a DataContract but this subclass is not marked; its DataMember fields
-	/// rely on that and on KnownType registration to be sent.
+	/// A data contract like its base FrontOrder, with the refund's own fields.
 	/// </summary>
+	[DataContract]
 	public class RemovalOrder : FrontOrder {
 		[DataMember]
 		public Guid? RemovalPayment { get; set; }
