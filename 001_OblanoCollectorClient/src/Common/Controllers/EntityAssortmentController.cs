@@ -35,8 +35,12 @@ namespace Oblano.Collector.Client.Common.Controllers
         /// </summary>
         internal async Task Update() {
             GroupSource.Clear();
-            foreach (var entity in await ClientContext.Remote.Catalog.GetCatalogStructure()) {
-                OnGroupReceived(entity);
+            try {
+                foreach (var entity in await ClientContext.Remote.Catalog.GetCatalogStructure()) {
+                    OnGroupReceived(entity);
+                }
+            } catch (Exception ex) {
+                App.OnError(ex, "Ошибка загрузки каталога");
             }
         }
 
@@ -45,8 +49,12 @@ namespace Oblano.Collector.Client.Common.Controllers
         /// </summary>
         internal async Task Update(Guid groupId) {
             ProductSource.Clear();
-            await ClientContext.Remote.Catalog.GetCategoryContent(groupId)
-                .ContinueWith(OnGroupStructureTaskComplete);
+            try {
+                await ClientContext.Remote.Catalog.GetCategoryContent(groupId)
+                    .ContinueWith(OnGroupStructureTaskComplete).Unwrap();
+            } catch (Exception ex) {
+                App.OnError(ex, "Ошибка загрузки товаров");
+            }
         }
 
         internal async Task Update(FrontGroupHolder groupHolder) {

@@ -26,7 +26,11 @@ namespace Oblano.Collector.Client.Common.Controllers
         /// Runs from the constructor, so the lists fill in after construction and start out empty.
         /// </summary>
         private async void Init() {
-            await Task.Run(BeginLoadDevices);
+            try {
+                await Task.Run(BeginLoadDevices);
+            } catch (Exception ex) {
+                App.OnError(ex, "Ошибка загрузки справочников");
+            }
         }
 
         internal async Task SetDeviceExportable(ServiceDeviceHolder holder) {
@@ -99,13 +103,13 @@ namespace Oblano.Collector.Client.Common.Controllers
         /// </summary>
         private async Task BeginLoadDevices() {
             await ClientContext.Remote.FrontCommon.GetRestoDevices()
-                .ContinueWith(OnCashDevicesLoadComplete);
+                .ContinueWith(OnCashDevicesLoadComplete).Unwrap();
             await ClientContext.Remote.FrontCommon.GetWaiters()
-                .ContinueWith(OnWaitersLoadComplete);
+                .ContinueWith(OnWaitersLoadComplete).Unwrap();
             await ClientContext.Remote.FrontCommon.GetPayments()
-                .ContinueWith(OnPaymentsLoadComplete);
+                .ContinueWith(OnPaymentsLoadComplete).Unwrap();
             await ClientContext.Remote.FrontCommon.GetDiscounts()
-                .ContinueWith(OnDiscountsLoadComplete);
+                .ContinueWith(OnDiscountsLoadComplete).Unwrap();
             await ClientContext.Remote.FrontCommon.GetSections()
                 .ContinueWith(OnSectionsLoadComplete);
             var removalTypes = await ClientContext.Remote.FrontCommon.GetRemovalTypes();
@@ -152,7 +156,7 @@ namespace Oblano.Collector.Client.Common.Controllers
 
         /// <summary>
         /// IsCompleted is also true for faulted tasks, so reading Result here rethrows the load
-        /// error.
+        /// error to BeginLoadDevices.
         /// </summary>
         private async Task OnWaitersLoadComplete(
             Task<IEnumerable<KeyValuePair<Guid, string>>> obj) {

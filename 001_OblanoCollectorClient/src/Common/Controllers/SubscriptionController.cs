@@ -33,8 +33,12 @@ namespace Oblano.Collector.Client.Common.Controllers
 
         internal async Task Update() {
             Source.Clear();
-            foreach (var item in await ClientContext.Remote.Entities.GetSubscriptions()) {
-                OnEntityReceived(item);
+            try {
+                foreach (var item in await ClientContext.Remote.Entities.GetSubscriptions()) {
+                    OnEntityReceived(item);
+                }
+            } catch (Exception ex) {
+                App.OnError(ex, "Ошибка загрузки подписок");
             }
         }
 

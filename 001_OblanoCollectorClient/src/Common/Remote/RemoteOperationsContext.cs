@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;
 using System.Security.RightsManagement;
 using System.ServiceModel;
@@ -19,8 +21,8 @@ namespace Oblano.Collector.Client.Common.Remote
 
 
         /// <summary>
-        /// Static factories are reused across all context instances; each property getter creates a
-        /// new channel from the cached factory.
+        /// Static factories are reused across all context instances, and so is one channel of each
+        /// contract, which every property getter hands out.
         /// </summary>
         static ChannelFactory<IConfigService> _configServiceInstance;
         static ChannelFactory<IExportService> _exportServiceInstance;
@@ -28,6 +30,7 @@ namespace Oblano.Collector.Client.Common.Remote
         static ChannelFactory<IAssortmentService> _frontAssortmentInstance;
         static ChannelFactory<IEntityService> _entityServiceInstance;
         static ChannelFactory<ISessionService> _sessionServiceInstance;
+        static readonly Dictionary<Type, ICommunicationObject> channels = new Dictionary<Type, ICommunicationObject>();
 
         public RemoteOperationsContext()
         {
@@ -48,10 +51,11 @@ namespace Oblano.Collector.Client.Common.Remote
 
         private TChannel CreateChannelHolder<TChannel>(ref ChannelFactory<TChannel> storage, string dst)
         {
-            // A factory that is faulted, closed or never opened is replaced, so a broken pipe
-            // connection recovers on the next property access.
+            // A factory that is faulted, closed or never opened is aborted and replaced, so a broken
+            // pipe connection recovers on the next property access.
             if (storage == null || storage.State != CommunicationState.Opened)
             {
+                storage?.Abort();
                 storage = CreataChannel<TChannel>(dst, typeof(TChannel).Name);
             }
 
@@ -62,9 +66,18 @@ namespace Oblano.Collector.Client.Common.Remote
                 storage.Open();
             }
 
-            // Returns a new channel proxy on every call; callers own it and are responsible for
-            // closing it.
-            return storage.CreateChannel();
+            // The contract's channel is shared by all callers; one that is no longer open is
+            // aborted and made anew.
+            lock (channels)
+            {
+                if (!channels.TryGetValue(typeof(TChannel), out var channel) || channel.State != CommunicationState.Opened)
+                {
+                    channel?.Abort();
+                    channels[typeof(TChannel)] = channel = (ICommunicationObject)storage.CreateChannel();
+                    channel.Open();
+                }
+                return (TChannel)channel;
+            }
         }
 
 

@@ -56,8 +56,11 @@ namespace Oblano.Collector.Client.Views.Windows
         public void Begin()
         {
             // The Done button stays collapsed while the operation runs and appears only in
-            // Complete.
+            // Complete; the progress shows again, and an earlier error or details are forgotten.
             Model.ButtonVisible = Visibility.Collapsed;
+            Model.ProgressVisible = Visibility.Visible;
+            hasError = false;
+            detailVisibleRequired = false;
 
             Show();
         }
@@ -146,8 +149,8 @@ namespace Oblano.Collector.Client.Views.Windows
 
             SetIcon(SystemIcons.Error);
 
-            // The flag is never reset, so once an error is set this window stays visible after
-            // every later Complete.
+            // The flag is reset by the next Begin; until then the window stays visible after
+            // Complete.
             hasError = true;
         }
 
@@ -199,7 +202,8 @@ namespace Oblano.Collector.Client.Views.Windows
                 // method returns.
                 MemoryStream stream = new MemoryStream();
                 bitmap.Save(stream, ImageFormat.Png);
-                
+                stream.Position = 0;
+
                 Model.Icon = BitmapFrame.Create(stream);                
             }
         }
