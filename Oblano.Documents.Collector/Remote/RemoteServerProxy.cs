@@ -37,7 +37,7 @@ namespace Oblano.Documents.Collector.Remote
 
         public async Task<ExchangeTaskResult> ImportDocuments(DateTime from, DateTime to)
         {
-            return await documentsExchangeService.Update(@from, to);
+            return await documentsExchangeService.Update(from, to);
         }
 
         #region IConfigService
@@ -174,7 +174,7 @@ namespace Oblano.Documents.Collector.Remote
 
         private ServiceSubscription ToServiceSubscription(Data.Subscription subs)
         {
-            var result = new ServiceSubscription
+            return new ServiceSubscription
             {
                 Name = subs.Name,
                 Id = subs.Id,
@@ -196,7 +196,6 @@ namespace Oblano.Documents.Collector.Remote
                     })
                 })
             };
-            return result;
         }
 
         public async Task<IEnumerable<ExchangeTaskResult>> Export(ExportCatalogTask task)

@@ -49,11 +49,10 @@ namespace Oblano.Documents.Collector.Services
         }
 
         /// <summary>
-        /// The default buffer size 2147483647 equals int.MaxValue, the largest value HttpClient
-        /// accepts, so response size is never the limiting factor. The default timeout is 30
-        /// seconds.
+        /// The default buffer size is int.MaxValue, the largest value HttpClient accepts, so
+        /// response size is never the limiting factor. The default timeout is 30 seconds.
         /// </summary>
-        private static HttpClient CreateApiClient(string endpoint, int timeout = 30, int bufferSize = 2147483647)
+        private static HttpClient CreateApiClient(string endpoint, int timeout = 30, int bufferSize = int.MaxValue)
         {
             return new HttpClient(new LoggingHandler(_logger))
             {

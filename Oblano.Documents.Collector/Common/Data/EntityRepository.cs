@@ -16,12 +16,12 @@ namespace Oblano.Documents.Collector.Common.Data
     {
         private readonly NLog.ILogger Log = NLog.LogManager.GetCurrentClassLogger();
         private readonly List<IConsumer<T>> observers = new List<IConsumer<T>>();
-        private DbContext _contextINstance;
+        private DbContext _contextInstance;
         /// <summary>
         /// The context is created lazily on first use and kept for the repository's lifetime; all
         /// reads, adds and the commit share this one change tracker.
         /// </summary>
-        private DbContext Context => _contextINstance ?? (_contextINstance = new ApplicationDataFactory().Create());
+        private DbContext Context => _contextInstance ?? (_contextInstance = new ApplicationDataFactory().Create());
         private IDbSet<T> Set => Context.Set<T>();
 
         public IQueryable<T> Find()
@@ -41,9 +41,7 @@ namespace Oblano.Documents.Collector.Common.Data
         public ICollection<T> Get()
         {
             Log.Info($"Begin query to {typeof(T).Name}");
-            var quieriedEntity = Set.ToList(); // forces the query
-
-            return quieriedEntity;
+            return Set.ToList(); // forces the query
         }
 
         /// <summary>
@@ -145,17 +143,17 @@ namespace Oblano.Documents.Collector.Common.Data
 
             // Listeners are notified only of the changes that were saved.
             if (observers.Count > 0)
-                tracked.ToList().ForEach(Notify);
+                tracked.ForEach(Notify);
         }
 
         private IEnumerable<IEntityChange<T>> CreateTracked(IEnumerable<DbEntityEntry<T>> set)
         {
             // Deferred Select: the states are only read when enumerated, so this must be
             // materialized before SaveChanges runs or listeners see post-save states.
-            return set.Select(Notify);
+            return set.Select(ToChange);
         }
 
-        private IEntityChange<T> Notify(DbEntityEntry<T> change)
+        private IEntityChange<T> ToChange(DbEntityEntry<T> change)
         {
             var state = EntityStatus.None;
             switch (change.State)

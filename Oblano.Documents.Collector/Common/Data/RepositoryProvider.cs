@@ -13,7 +13,7 @@ namespace Oblano.Documents.Collector.Common.Data {
     public class RepositoryProvider : IDisposable {
         private readonly Logger Log = LogManager.GetCurrentClassLogger();
 
-        private IDictionary<string, IDisposable> repocahce = new Dictionary<string, IDisposable>();
+        private IDictionary<string, IDisposable> repositoryCache = new Dictionary<string, IDisposable>();
 
         public IRepository<T> GetRepository<T>() where T : class, IEntity {
             IRepository<T> repository;
@@ -23,13 +23,13 @@ namespace Oblano.Documents.Collector.Common.Data {
             Log.Info($"Requesting repo for type {typeof(T)}");
             // The cache key is the short type name, so two entity types with the same name in
             // different namespaces share one entry and the cast fails.
-            if (repocahce.ContainsKey(type.Name)) {
+            if (repositoryCache.ContainsKey(type.Name)) {
                 Log.Info($"Repository {typeof(T)} created from cache");
-                repository = (IRepository<T>)repocahce[type.Name];
+                repository = (IRepository<T>)repositoryCache[type.Name];
             }
             else {
                 repository = new EntityRepository<T>();
-                repocahce.Add(type.Name, repository);
+                repositoryCache.Add(type.Name, repository);
                 Log.Info($"Repository {typeof(T)} added to cache");
             }
             return repository;
@@ -38,7 +38,7 @@ namespace Oblano.Documents.Collector.Common.Data {
         public void Dispose() {
             // The list copy lets disposal run over a snapshot; the cache keeps its entries
             // afterwards.
-            repocahce.Values
+            repositoryCache.Values
                 .ToList()
                 .ForEach(x => x?.Dispose());
         }
