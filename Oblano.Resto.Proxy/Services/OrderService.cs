@@ -241,30 +241,13 @@ namespace Oblano.Resto.Proxy.Services
                 // Quantities and discounts are taken as absolute values, so signed returns give
                 // positive figures; e.g. price 5.00, quantity -2 and discount -1.00 give a total
                 // of 9.00. An unknown product ends up as a null dish and the price lookup fails.
-                var returnProducts = stub.Positions.Select(position => new
-                {
-                    position,
-                    dish = ServiceFactory.Instance.ServerEntities.TryGet<IProduct>(position.Product)
-                }).Select(e => new
-                    {
-                        e, price = e.dish.GetPrice()
-                    })
-                    .Select(e => new
-                    {
-                        e,
-                        quantity = Convert.ToDecimal(Math.Abs(e.e.position.Quantity))
-                    })
-                    .Select(e => new
-                    {
-                        e,
-                        discount = Convert.ToDecimal(Math.Abs(e.e.e.position.Discount))
-                    })
-                    .Select(e => new
-                    {
-                        e,
-                        total = e.e.e.price * e.e.quantity - e.discount
-                    })
-                    .Select(e => new ReturnProduct(e.e.e.e.e.dish, e.e.e.e.price, e.e.e.quantity, 0, e.total)).ToList();
+                var returnProducts = (from position in stub.Positions
+                                      let dish = ServiceFactory.Instance.ServerEntities.TryGet<IProduct>(position.Product)
+                                      let price = dish.GetPrice()
+                                      let quantity = Convert.ToDecimal(Math.Abs(position.Quantity))
+                                      let discount = Convert.ToDecimal(Math.Abs(position.Discount))
+                                      let total = price * quantity - discount
+                                      select new ReturnProduct(dish, price, quantity, 0, total)).ToList();
 
                 // Without an explicit removal payment, the first configurable payment type that
                 // prints a cash receipt is used; it may be null.

@@ -156,14 +156,14 @@ namespace Oblano.Resto.Proxy.Services
                             throw new Exception("Cannot starting cafe session opening because some cash operations are blocking " +
                                                 "the cash register “" + device.FriendlyName + "”.");
 
-                        AgentPostResult result2 = _devicesService.OpenSession(device);
-                        if (!result2.Success)
-                            throw new Exception("Failed to open session: " + result2.Message);
+                        AgentPostResult openResult = _devicesService.OpenSession(device);
+                        if (!openResult.Success)
+                            throw new Exception("Failed to open session: " + openResult.Message);
                         
                         XElement xReport = _serviceFactory.Reports.GetAndExecuteXReport(false, device).GetMarkup();
-                        AgentPostResult result3 = _devicesService.PrintXReport(device, xReport, user);
-                        if (!result3.Success)
-                            throw new Exception("Failed to print X-Report: " + result3.Message);
+                        AgentPostResult printResult = _devicesService.PrintXReport(device, xReport, user);
+                        if (!printResult.Success)
+                            throw new Exception("Failed to print X-Report: " + printResult.Message);
 
                         _serviceFactory.FrontEvents.FireXReportPrinted();
                         _serviceFactory.ApiExtensions.CafeSessionStateChanging(true, device, (_) => { } );
@@ -219,20 +219,20 @@ namespace Oblano.Resto.Proxy.Services
                                 {
                                     _serviceFactory.ApiExtensions.CafeSessionStateChanging(false, cashRegister, (_) => { });
                                     Decimal cash = cashSession.GetCash();
-                                    Decimal cash2 = cash;
+                                    Decimal payOut = cash;
                                     XElement xreport = _serviceFactory.Reports.GetAndExecuteXReport(true, cashRegister).GetMarkup();
                                     IAuthData auth = _serviceFactory.DataFactory.CreateAuthData(user);
-                                    AgentPostResult result = cashSession.DoPayOutOnClose(auth, user, ref cash2, cashSession.CashRegister.GetZeroCashOnClose(), true);
+                                    AgentPostResult result = cashSession.DoPayOutOnClose(auth, user, ref payOut, cashSession.CashRegister.GetZeroCashOnClose(), true);
                                     if (!result.Success)
                                         throw new Exception("Failed execute pay out: " + result.Message);
                                     else
                                     {
-                                        ISessionCloseParameters parameters = _cafeSessionService.GetSessionCloseParameters(cash2, cash - cash2, cash, auth, user, false);
+                                        ISessionCloseParameters parameters = _cafeSessionService.GetSessionCloseParameters(payOut, cash - payOut, cash, auth, user, false);
                                         if (!_cafeSessionService.CloseActiveCafeSession(parameters, cashRegister, xreport, out String message))
                                             throw new Exception("Failed to close cafe session: " + message);
                                         else
                                         {
-                                            cashSession.CompletePayOutOnClose(auth, user, cash2);
+                                            cashSession.CompletePayOutOnClose(auth, user, payOut);
                                             _cafeSessionService.RemoveCafeSessionRelatedData(cashSession, entities, lockHolder?.LockedObjects ?? LockedObjectsTokenExtensions.Empty);
                                         }
                                             
