@@ -9,22 +9,19 @@ namespace Oblano.Collector.Client.Common
     internal static class InterfaceInvokeTask 
     {
         /// <summary>
-        /// Awaits the operation and passes its result to onComlpete; any exception from the
-        /// operation or from onComlpete is swallowed and onError's result returned instead.
+        /// Awaits the operation and passes its result to onComplete; any exception from the
+        /// operation or from onComplete is swallowed and onError's result returned instead.
         /// </summary>
         internal static async Task<IAsyncResult> Create<T>(
             Func<Task<T>> operation,
-            Func<object, IAsyncResult> onComlpete,
+            Func<object, IAsyncResult> onComplete,
             Func<IAsyncResult> onError)
         {
             try
             {
-                // A copy of the callback is kept before awaiting, so the delegate invoked is the
-                // one passed in.
-                var handler = onComlpete;
                 var result = await operation.Invoke();
 
-                return handler.Invoke(result);
+                return onComplete.Invoke(result);
             }
             catch (Exception)
             {

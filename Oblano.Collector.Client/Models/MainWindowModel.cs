@@ -12,7 +12,7 @@ namespace Oblano.Collector.Client.Models
     {
         private UserControl _structureEditHolder;
         private UserControl _configurationTabContentHolder;
-        private UserControl _popupHandler;
+        private UserControl _status;
         private Oblano.Collector.Client.Views.Controls.ProductDetailsControl _productDetailsHandler;
         private FrontProductHolder _selectedProductHolder;
         private FrontGroupHolder _selectedGroup;
@@ -46,8 +46,8 @@ namespace Oblano.Collector.Client.Models
 
         public UserControl Status
         {
-            get { return _popupHandler; }
-            set { SetProperty(ref _popupHandler, value); }
+            get { return _status; }
+            set { SetProperty(ref _status, value); }
         }
 
         public ProductDetailsControl ProductDetails

@@ -62,13 +62,12 @@ namespace Oblano.Collector.Client.Common.Controllers
 
         private ServiceSubscriptionHolder CreateHolder(
             ServiceSubscription subscription) {
-            var result = new ServiceSubscriptionHolder(subscription,
+            return new ServiceSubscriptionHolder(subscription,
                  OnSubscriptionEntityChanged) {
                 Items =
                 new ObservableCollection<ServiceStoreHolder>(subscription.Stores?.Select(
                     x => CreateHolder(x, subscription)) ?? Enumerable.Empty<ServiceStoreHolder>()),
             };
-            return result;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Oblano.Collector.Client.Common.Remote
             if (storage == null || storage.State != CommunicationState.Opened)
             {
                 storage?.Abort();
-                storage = CreataChannel<TChannel>(dst, typeof(TChannel).Name);
+                storage = CreateFactory<TChannel>(dst, typeof(TChannel).Name);
             }
 
             // Fresh factories start in Created and must be opened before channels are created; an
@@ -81,7 +81,7 @@ namespace Oblano.Collector.Client.Common.Remote
         }
 
 
-        private ChannelFactory<TChannelType> CreataChannel<TChannelType>(string endpoint, string name)
+        private ChannelFactory<TChannelType> CreateFactory<TChannelType>(string endpoint, string name)
         {
             return new ChannelFactory<TChannelType>(pipeBinding,
                 new EndpointAddress(endpoint + "/" + name));

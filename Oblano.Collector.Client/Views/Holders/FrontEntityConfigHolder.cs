@@ -117,21 +117,21 @@ namespace Oblano.Collector.Client.Views.Holders
         /// A null device is shown as Guid.Empty, so a selector bound here sees an empty id instead
         /// of null.
         /// </summary>
-        public Guid SelectedCashRegistry
+        public Guid SelectedCashRegister
         {
             get => Entity.Device ?? Guid.Empty;
             // Writing Guid.Empty stores an empty id, not null, so clearing a selection does not
             // restore the null.
-            set => SetProperty(value, (o, d) => d.Device = o, nameof(SelectedCashRegistry));
+            set => SetProperty(value, (o, d) => d.Device = o, nameof(SelectedCashRegister));
         }
 
         /// <summary>
         /// Maps to the Member field of the configuration.
         /// </summary>
-        public Guid SelectedWater
+        public Guid SelectedWaiter
         {
             get => Entity.Member ?? Guid.Empty;
-            set => SetProperty(value, (o, d) => d.Member = o, nameof(SelectedWater));
+            set => SetProperty(value, (o, d) => d.Member = o, nameof(SelectedWaiter));
         }
 
         public Guid SelectedCashLessPayment

@@ -40,7 +40,7 @@ namespace Oblano.Collector.Client.Views.Windows
         /// Only items of the holder type are returned; the sequence is read from the current
         /// selection each time it is enumerated.
         /// </summary>
-        internal IEnumerable<ServiceStoreExportHolder> Result() => contentItems.SelectedItems.OfType<ServiceStoreExportHolder>().AsEnumerable();
+        internal IEnumerable<ServiceStoreExportHolder> Result() => contentItems.SelectedItems.OfType<ServiceStoreExportHolder>();
 
         #endregion
 
