@@ -35,15 +35,15 @@ namespace Oblano.Collector.Client.Views
     /// <summary>
     /// A holder with the holders of its children, for the trees.
     /// </summary>
-    internal abstract class HierarhicalHolder<T, TItem> : Holder<T>
+    internal abstract class HierarchicalHolder<T, TItem> : Holder<T>
     {
         private ObservableCollection<TItem> items = new ObservableCollection<TItem>();
 
-        protected HierarhicalHolder(T entity) : base(entity)
+        protected HierarchicalHolder(T entity) : base(entity)
         {
         }
 
-        protected HierarhicalHolder(T entity, PropertyChangedEventHandler subscriber) : base(entity, subscriber)
+        protected HierarchicalHolder(T entity, PropertyChangedEventHandler subscriber) : base(entity, subscriber)
         {
         }
 

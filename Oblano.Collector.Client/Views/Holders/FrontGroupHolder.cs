@@ -8,7 +8,7 @@ namespace Oblano.Collector.Client.Views.Holders
     /// <summary>
     /// Холдер группы с товарами из фронт-системы
     /// </summary>
-    class FrontGroupHolder : HierarhicalHolder<FrontGroupEntity, FrontGroupHolder>
+    class FrontGroupHolder : HierarchicalHolder<FrontGroupEntity, FrontGroupHolder>
     {
         #region Fields
 

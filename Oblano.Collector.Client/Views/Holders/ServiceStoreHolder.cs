@@ -5,7 +5,7 @@ namespace Oblano.Collector.Client.Views.Holders
     /// <summary>
     /// Холдер магазина с его устройствами
     /// </summary>
-    internal class ServiceStoreHolder : HierarhicalHolder<ServiceStore, ServiceDeviceHolder>
+    internal class ServiceStoreHolder : HierarchicalHolder<ServiceStore, ServiceDeviceHolder>
     {
         public ServiceStoreHolder(ServiceStore obj) : base(obj)
         {

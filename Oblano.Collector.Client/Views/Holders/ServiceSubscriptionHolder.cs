@@ -7,7 +7,7 @@ namespace Oblano.Collector.Client.Views.Holders
     /// <summary>
     /// Холдер подписки с её магазинами
     /// </summary>
-    internal class ServiceSubscriptionHolder : HierarhicalHolder<ServiceSubscription, ServiceStoreHolder>
+    internal class ServiceSubscriptionHolder : HierarchicalHolder<ServiceSubscription, ServiceStoreHolder>
     {
         public ServiceSubscriptionHolder(ServiceSubscription obj, PropertyChangedEventHandler subs) : base(obj, subs)
         {

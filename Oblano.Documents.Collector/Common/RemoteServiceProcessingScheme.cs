@@ -3,7 +3,7 @@ namespace Oblano.Documents.Collector.Common
     /// <summary>
     /// Choice between synchronous and asynchronous processing of the remote service.
     /// </summary>
-    internal enum RemoteServiceProcessingSheme
+    internal enum RemoteServiceProcessingScheme
     {
         Sync, 
         Async
